@@ -740,7 +740,6 @@ namespace MesonCE
                 this.txtAddress1.Size = new System.Drawing.Size(this.txtAddress1.Size.Width - 80, this.txtAddress1.Size.Height);
                 this.txtAddress2.Size = new System.Drawing.Size(this.txtAddress2.Size.Width - 80, this.txtAddress2.Size.Height);
                 this.txtAcctSrv.Size = new System.Drawing.Size(this.txtAcctSrv.Size.Width - 80, this.txtAcctSrv.Size.Height);
-                this.txtAcctSrv.Size = new System.Drawing.Size(this.txtAcctSrv.Size.Width - 80, this.txtAcctSrv.Size.Height);
                 this.txtOldSN.Size = new System.Drawing.Size(this.txtOldSN.Size.Width - 80, this.txtOldSN.Size.Height);
                 this.txtNewSN.Size = new System.Drawing.Size(this.txtNewSN.Size.Width - 80, this.txtNewSN.Size.Height);
                 this.txtOldAMR.Size = new System.Drawing.Size(this.txtOldAMR.Size.Width - 80, this.txtOldAMR.Size.Height);
