@@ -833,12 +833,10 @@ namespace MesonCE
                         {
                             sNew = sTemp.Substring(0, 1);
                             sDevice = sTemp.Substring(0, 2);
-                            // This length test uses the raw message, not the comma-trimmed text.
-                            // An 8-character code carrying a suffix therefore falls through to the
-                            // other rules. A leading 7 or 8 selects index 1 and a leading 3
-                            // selects index 2. Any other first digit keeps the current device type
-                            // but still fills the AMR.
-                            if (e.Message.Length == 8)
+                            // For 8-character codes a leading 7 or 8 selects index 1 and a
+                            // leading 3 selects index 2. Any other first digit keeps the current
+                            // device type but still fills the AMR.
+                            if (sTemp.Length == 8)
                             {
                                 switch (sNew)
                                 {
