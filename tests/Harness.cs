@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -38,12 +37,15 @@ namespace MesonCE.Tests
             Setting("GPSBuiltIn", "false");
         }
 
+        /// <summary>
+        /// Changes a setting as if App.config said so. Mono rebuilds AppSettings from the cached
+        /// configuration on every read and never reloads the file, so the change goes there.
+        /// </summary>
         public static void Setting(string sKey, string sValue)
         {
-            NameValueCollection oSettings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(oSettings, false, null);
-            oSettings[sKey] = sValue;
+            object oSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Configuration oConfig = (Configuration)oSystem.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oSystem, null);
+            oConfig.AppSettings.Settings[sKey].Value = sValue;
         }
 
         /// <summary>Runs SQL on route.db; gives the first column of the first row, if any.</summary>
@@ -85,15 +87,13 @@ namespace MesonCE.Tests
             oActor.Interval = 100;
             oActor.Tick += delegate
             {
-                oActor.Stop();
-                Form oEntry = null;
-                foreach (Form oForm in Application.OpenForms)
+                Form oEntry = Application.OpenForms.Cast<Form>().FirstOrDefault(oForm => oForm is frmEntry);
+                if (oEntry == null)
                 {
-                    if (oForm is frmEntry)
-                    {
-                        oEntry = oForm;
-                    }
+                    // The start is still busy, or showing a message of its own.
+                    return;
                 }
+                oActor.Stop();
                 try
                 {
                     act(oEntry);
