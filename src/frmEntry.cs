@@ -1030,6 +1030,19 @@ namespace MesonCE
         }
 
         /// <summary>
+        /// Desktop Windows Forms takes Tab as a dialog key that moves the focus before KeyDown is
+        /// raised. Leaving it unhandled here lets Tab reach frmEntry_KeyDown, as on the handheld.
+        /// </summary>
+        protected override bool ProcessDialogKey(Keys keyData)
+        {
+            if (keyData == Keys.Tab)
+            {
+                return false;
+            }
+            return base.ProcessDialogKey(keyData);
+        }
+
+        /// <summary>
         /// Each resolution item is stored as "Descr|Code|UniqueID". Save and the selection lookups
         /// split on '|' and read field 1 or field 2, so a '|' inside Descr would shift the fields.
         /// If the Config query fails, items come from Globals.dMeterModel, and the third field is

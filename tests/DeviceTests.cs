@@ -133,12 +133,20 @@ namespace MesonCE.Tests
                 CameraAssembly camera = (CameraAssembly)Field(f, "camera");
                 int iLight, iMode;
                 Get<TabControl>(f, "tabXtra").SelectedIndex = 3;
+                // Tab comes as the keyboard brings it: the focused control must not take it
+                // for the focus, so that it reaches the form's KeyDown.
+                Control oFocused = f.ActiveControl;
+                Message m = Message.Create(oFocused.Handle, 0x100, (IntPtr)Keys.Tab, IntPtr.Zero);
+                Assert.False(oFocused.PreProcessMessage(ref m));
                 Key(f, Keys.Tab);
                 camera.GetProperty(CameraProperty.Illumination, out iLight, out iMode);
                 Assert.Equal(1, iLight);
-                Click(f, "btnLight");
+                Key(f, Keys.Tab);
                 camera.GetProperty(CameraProperty.Illumination, out iLight, out iMode);
                 Assert.Equal(0, iLight);
+                Click(f, "btnLight");
+                camera.GetProperty(CameraProperty.Illumination, out iLight, out iMode);
+                Assert.Equal(1, iLight);
             });
         }
     }
