@@ -1508,10 +1508,10 @@ namespace MesonCE
                     this.txtNewRouteID.Text = ((System.Object)oDataReader["NewRouteID"]).ToString();
                     this.txtLatitude.Text = ((System.Object)oDataReader["Latitude"]).ToString();
                     this.txtLongitude.Text = ((System.Object)oDataReader["Longitude"]).ToString();
-                    // Needs at least six characters. A shorter or empty value throws from
-                    // Substring, and nothing here catches that. Boxes are only ever checked here,
-                    // never cleared, so they rely on starting unchecked.
-                    sExtraServices = ((System.Object)oDataReader["ExtraServices"]).ToString();
+                    // A value shorter than six characters is padded with F, leaving its missing
+                    // boxes unchecked. Boxes are only ever checked here, never cleared, so they
+                    // rely on starting unchecked.
+                    sExtraServices = ((System.Object)oDataReader["ExtraServices"]).ToString().PadRight(6, 'F');
                     if (sExtraServices.Substring(0, 1) == "T")
                     {
                         checkBoxExtra01.Checked = true;

@@ -42,15 +42,27 @@ namespace MesonCE.Tests
                 Assert.Equal(new[] { "R07", "R08", "47.1", "-122.2" },
                     new[] { Text(f, "txtOldRouteID"), Text(f, "txtNewRouteID"), Text(f, "txtLatitude"), Text(f, "txtLongitude") });
                 Assert.True(Get<CheckBox>(f, "chkMarkComplete").Checked);
-                bool[] bExtra = new bool[6];
-                for (int i = 0; i < 6; i++)
-                {
-                    bExtra[i] = Get<CheckBox>(f, "checkBoxExtra0" + (i + 1)).Checked;
-                }
-                Assert.Equal(new[] { true, false, false, true, false, false }, bExtra);
+                Assert.Equal(new[] { true, false, false, true, false, false }, Extras(f));
                 Assert.Equal("10 Gallons|10|102", Get<ListBox>(f, "lstResolution").SelectedItem);
                 Assert.Equal(4, Get<ListBox>(f, "lstDeviceType").SelectedIndex);
             });
+            // Extra services shorter than the six boxes leave the rest unchecked.
+            Sql("update Account set ExtraServices = 'T', DeviceTypeID = 2 where UniqueID = 3");
+            Run("3", delegate (Form f)
+            {
+                Assert.Equal(new[] { true, false, false, false, false, false }, Extras(f));
+                Assert.Equal(2, Get<ListBox>(f, "lstDeviceType").SelectedIndex);
+            });
+        }
+
+        private static bool[] Extras(Form f)
+        {
+            bool[] bExtra = new bool[6];
+            for (int i = 0; i < 6; i++)
+            {
+                bExtra[i] = Get<CheckBox>(f, "checkBoxExtra0" + (i + 1)).Checked;
+            }
+            return bExtra;
         }
 
         [Fact]
