@@ -1761,7 +1761,11 @@ namespace MesonCE
         private bool CameraEnable(ref string sMsg)
         {
             bool bSuccess = true;
-            oDecodeAssembly.Disconnect();
+            try
+            {
+                oDecodeAssembly.Disconnect();
+            }
+            catch { }
             try
             {
                 // We have to connect to the camera assembly before we can use it.
@@ -1863,7 +1867,11 @@ namespace MesonCE
                 bSuccess = false;
                 return bSuccess;
             }
-            oDecodeAssembly.Connect();
+            try
+            {
+                oDecodeAssembly.Connect();
+            }
+            catch { }
             return bSuccess;
         }
 

@@ -1,7 +1,8 @@
 // Stand-in for the handheld's barcode decoder (HandHeldProducts.Embedded.Decoding), a device this
 // machine lacks. Only the members that MesonCE calls. Each ScanBarcode takes the next line of the
 // text file named by the environment variable MESONCE_SCAN_FILE (one barcode a line, used in
-// order) and raises DecodeEvent with it; with no line left, or no file, the scan times out.
+// order) and raises DecodeEvent with it; with no line left, or no file, the scan times out. Once
+// disposed, it cannot be connected again.
 using System;
 using System.IO;
 using HandHeldProducts.Embedded.Hardware;
@@ -80,6 +81,7 @@ namespace HandHeldProducts.Embedded.Decoding
         public event DecodeEventHandler DecodeEvent;
 
         private bool bConnected = true;
+        private bool bDisposed = false;
         private int iNextLine = 0;
         private Sound oSound = new Sound();
 
@@ -122,6 +124,10 @@ namespace HandHeldProducts.Embedded.Decoding
 
         public void Connect()
         {
+            if (bDisposed)
+            {
+                throw new ObjectDisposedException("DecodeAssembly");
+            }
             bConnected = true;
         }
 
@@ -132,6 +138,7 @@ namespace HandHeldProducts.Embedded.Decoding
 
         public void Dispose()
         {
+            bDisposed = true;
             bConnected = false;
         }
     }

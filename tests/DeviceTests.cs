@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using HandHeldProducts.Embedded.Camera;
 using Xunit;
@@ -83,6 +84,12 @@ namespace MesonCE.Tests
                 Assert.Throws<CameraException>(() => camera.GetCameraID(out lCameraID));
                 Key(f, Keys.Print);
                 Assert.Equal("N7730009", Text(f, "txtNewSN"));
+                // Where the decoder could not be created, the camera still comes and goes.
+                typeof(frmEntry).GetField("oDecodeAssembly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(f, null);
+                tabXtra.SelectedIndex = 3;
+                camera.GetCameraID(out lCameraID);
+                tabXtra.SelectedIndex = 4;
+                Assert.Throws<CameraException>(() => camera.GetCameraID(out lCameraID));
             });
             Assert.Equal(new[] { "The decoder is not connected." }, sShown);
         }

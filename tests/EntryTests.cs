@@ -127,6 +127,8 @@ namespace MesonCE.Tests
                 Get<CheckBox>(f, "chkMarkComplete").Checked = true;
                 Get<CheckBox>(f, "checkBoxExtra02").Checked = true;
                 Get<CheckBox>(f, "checkBoxExtra06").Checked = true;
+                // Saved from the Camera tab, the camera is stopped after the decoder is released.
+                Get<TabControl>(f, "tabXtra").SelectedIndex = 3;
                 Menu(f, "Save");
                 Assert.True(f.IsDisposed);
             });
@@ -192,6 +194,7 @@ namespace MesonCE.Tests
             Run("1", delegate (Form f)
             {
                 FillValidForm(f);
+                Get<TabControl>(f, "tabXtra").SelectedIndex = 3;
                 Menu(f, "Back");
                 Assert.True(f.IsDisposed);
             });
