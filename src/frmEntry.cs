@@ -1002,7 +1002,8 @@ namespace MesonCE
                 if (e.KeyCode == Keys.Print)
                 {
                     oDecodeAssembly.CancelScanBarcode();
-                    // re-enable the keypad scan key
+                    // re-enable the keypad scan key, once even if a failed scan already did
+                    KeyDown -= new KeyEventHandler(frmEntry_KeyDown);
                     KeyDown += new KeyEventHandler(frmEntry_KeyDown);
                     e.Handled = true;
                 }
