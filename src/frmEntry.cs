@@ -1485,19 +1485,19 @@ namespace MesonCE
             {
                 while (oDataReader.Read())
                 {
-                    this.txtName.Text = ((System.Object)oDataReader["Name"]).ToString();
-                    this.txtAddress1.Text = ((System.Object)oDataReader["Address1"]).ToString();
-                    this.txtAddress2.Text = ((System.Object)oDataReader["Address2"]).ToString();
-                    this.txtAcctSrv.Text = ((System.Object)oDataReader["AccountCode"]).ToString();
-                    this.txtOldBillReading.Text = ((System.Object)oDataReader["OldReading"]).ToString();
-                    this.txtNewReading.Text = ((System.Object)oDataReader["NewReading"]).ToString();
-                    this.txtOldSN.Text = ((System.Object)oDataReader["MeterSN"]).ToString();
-                    this.txtNewSN.Text = ((System.Object)oDataReader["NewMeterSN"]).ToString();
-                    this.txtOldAMR.Text = ((System.Object)oDataReader["AMRSN"]).ToString();
-                    this.txtNewAMR.Text = ((System.Object)oDataReader["NewAMRSN"]).ToString();
+                    this.txtName.Text = oDataReader["Name"].ToString();
+                    this.txtAddress1.Text = oDataReader["Address1"].ToString();
+                    this.txtAddress2.Text = oDataReader["Address2"].ToString();
+                    this.txtAcctSrv.Text = oDataReader["AccountCode"].ToString();
+                    this.txtOldBillReading.Text = oDataReader["OldReading"].ToString();
+                    this.txtNewReading.Text = oDataReader["NewReading"].ToString();
+                    this.txtOldSN.Text = oDataReader["MeterSN"].ToString();
+                    this.txtNewSN.Text = oDataReader["NewMeterSN"].ToString();
+                    this.txtOldAMR.Text = oDataReader["AMRSN"].ToString();
+                    this.txtNewAMR.Text = oDataReader["NewAMRSN"].ToString();
                     // The stored status also sets the Mark Complete box; every value other than
                     // Completed leaves it unchecked.
-                    if (Convert.ToInt32(((System.Object)oDataReader["status"]).ToString()) == (int)AccountItemClass.AcctStatus.Completed)
+                    if (Convert.ToInt32(oDataReader["status"].ToString()) == (int)AccountItemClass.AcctStatus.Completed)
                     {
                         chkMarkComplete.Checked = true;
                     }
@@ -1505,14 +1505,14 @@ namespace MesonCE
                     {
                         chkMarkComplete.Checked = false;
                     }
-                    this.txtOldRouteID.Text = ((System.Object)oDataReader["RouteID"]).ToString();
-                    this.txtNewRouteID.Text = ((System.Object)oDataReader["NewRouteID"]).ToString();
-                    this.txtLatitude.Text = ((System.Object)oDataReader["Latitude"]).ToString();
-                    this.txtLongitude.Text = ((System.Object)oDataReader["Longitude"]).ToString();
+                    this.txtOldRouteID.Text = oDataReader["RouteID"].ToString();
+                    this.txtNewRouteID.Text = oDataReader["NewRouteID"].ToString();
+                    this.txtLatitude.Text = oDataReader["Latitude"].ToString();
+                    this.txtLongitude.Text = oDataReader["Longitude"].ToString();
                     // A value shorter than six characters is padded with F, leaving its missing
                     // boxes unchecked. Boxes are only ever checked here, never cleared, so they
                     // rely on starting unchecked.
-                    sExtraServices = ((System.Object)oDataReader["ExtraServices"]).ToString().PadRight(6, 'F');
+                    sExtraServices = oDataReader["ExtraServices"].ToString().PadRight(6, 'F');
                     if (sExtraServices.Substring(0, 1) == "T")
                     {
                         checkBoxExtra01.Checked = true;
@@ -1541,7 +1541,7 @@ namespace MesonCE
                     {
                         // -1 marks an unreadable resolution id, and SetMeterModelSelectedFromIndex
                         // then selects nothing.
-                        iTemp = Convert.ToInt32(((System.Object)oDataReader["NewMeterResolutionID"]).ToString());
+                        iTemp = Convert.ToInt32(oDataReader["NewMeterResolutionID"].ToString());
                     }
                     catch
                     {
@@ -1549,7 +1549,7 @@ namespace MesonCE
                     }
                     try
                     {
-                        iPreviousStatus = Convert.ToInt32(((System.Object)oDataReader["Status"]).ToString());
+                        iPreviousStatus = Convert.ToInt32(oDataReader["Status"].ToString());
                     }
                     catch
                     {
@@ -1558,7 +1558,7 @@ namespace MesonCE
                     this.SetMeterModelSelectedFromIndex(iTemp);
                     try
                     {
-                        iTemp = Convert.ToInt32(((System.Object)oDataReader["DeviceTypeID"]).ToString());
+                        iTemp = Convert.ToInt32(oDataReader["DeviceTypeID"].ToString());
                     }
                     catch
                     {
