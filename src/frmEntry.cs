@@ -182,7 +182,7 @@ namespace MesonCE
             // menuItemSave
             // 
             this.menuItemSave.Text = "Save";
-            this.menuItemSave.Click += new System.EventHandler(this.menuItem2_Click);
+            this.menuItemSave.Click += new System.EventHandler(this.menuItemSave_Click);
             // 
             // tabXtra
             // 
@@ -1242,7 +1242,7 @@ namespace MesonCE
         /// success, the decoder and camera are released and the form closes, so a failed save still
         /// leaves the form.
         /// </summary>
-        private void menuItem2_Click(object sender, System.EventArgs e)
+        private void menuItemSave_Click(object sender, System.EventArgs e)
         {
             AccountItemClass oOneAccount = new AccountItemClass();
             string sErrMessage = "";
