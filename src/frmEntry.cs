@@ -2184,8 +2184,8 @@ namespace MesonCE
         private void btnReadDirection_Click(object sender, EventArgs e)
         {
             string sTable = "Setting";
-            string sCriteria = "Code";
-            string sConfigID = "SettingID = " + string.Format("{0}", 1029);
+            string sColumn = "Code";
+            string sCriteria = "SettingID = " + string.Format("{0}", 1029);
             string sConfigVal = "";
             string sErrMessage = "";
             String sSQL;
@@ -2201,12 +2201,11 @@ namespace MesonCE
                 btnReadDirection.Text = "L to R";
             }
 
-            // Holds the direction flag, not a GPS value.
-            String sGPSEnabled = Globals.bRtoLReading ? "1" : "0";
+            String sRtoLReading = Globals.bRtoLReading ? "1" : "0";
 
-            if (GlobalVars.dbi.SelectReturnStringCol(sTable, sConfigID, sCriteria, ref sConfigVal, ref sErrMessage, ref iHR))
+            if (GlobalVars.dbi.SelectReturnStringCol(sTable, sCriteria, sColumn, ref sConfigVal, ref sErrMessage, ref iHR))
             {
-                sSQL = "update Setting set Code = '" + sGPSEnabled + "' where SettingID = " + string.Format("{0}", 1029);
+                sSQL = "update Setting set Code = '" + sRtoLReading + "' where SettingID = " + string.Format("{0}", 1029);
                 if (!GlobalVars.dbi.ExecuteNonQuery(sSQL, ref sErrMessage, ref iHR))
                 {
                     MessageBox.Show("Could not update GPS Enabled Setting");
@@ -2216,7 +2215,7 @@ namespace MesonCE
             {
                 sSQL = "insert into Setting (SettingID, Code) values ("
                     + string.Format("{0}", 1029)
-                    + ", '" + sGPSEnabled + "')";
+                    + ", '" + sRtoLReading + "')";
                 if (!GlobalVars.dbi.ExecuteNonQuery(sSQL, ref sErrMessage, ref iHR))
                 {
                     MessageBox.Show("Could not update GPS Enabled setting");
