@@ -730,7 +730,7 @@ namespace MesonCE
             }
 
             // modify the design for 240 x 320 versus 800 x 480
-            if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width == (240))
+            if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width == 240)
             {                
                 // On a 240-wide screen, fields are narrowed by 80 so they end inside the form. For
                 // example, txtName goes from 230 to 150, starting at x=69 and ending at 219.
@@ -755,7 +755,7 @@ namespace MesonCE
                 this.lstResolution.Size = new System.Drawing.Size(this.lstResolution.Size.Width + 30, this.lstResolution.Size.Height + 60);
                 this.picImage.Size = new System.Drawing.Size(this.picImage.Size.Width + 30, this.picImage.Size.Height + 60);
             }
-            if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width == (480))
+            if (System.Windows.Forms.Screen.PrimaryScreen.Bounds.Width == 480)
             {
                 this.Size = new System.Drawing.Size(480, 600);
                 this.tabXtra.Size = new System.Drawing.Size(480, 520);
@@ -813,7 +813,7 @@ namespace MesonCE
                     // Anything from the first comma on is dropped. For example, "70012345,XYZ"
                     // becomes "70012345". If there is no comma, the whole message is kept.
                     Int16 iLeft = (Int16)sTemp.IndexOf(",");
-                    if (iLeft > (-1))
+                    if (iLeft > -1)
                     {
                         sTemp = sTemp.Substring(0, iLeft);
                     }
@@ -1692,8 +1692,7 @@ namespace MesonCE
                 {
                     if (iSatellites < 3)
                     {
-                        MessageBoxButtons icon = MessageBoxButtons.OK;
-                        MessageBox.Show("Insufficient Number of Satellites", "GPS Satellites", icon, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                        MessageBox.Show("Insufficient Number of Satellites", "GPS Satellites", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
                     }
                     else
                     {
@@ -1705,8 +1704,7 @@ namespace MesonCE
             }
             if (!bSuccess)
             {
-                MessageBoxButtons icon = MessageBoxButtons.OK;
-                MessageBox.Show("Failed to determine Lat/Long values.", "GPS Failed", icon, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                MessageBox.Show("Failed to determine Lat/Long values.", "GPS Failed", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
             }
             Cursor.Current = Cursors.Default;
         }
@@ -1984,8 +1982,7 @@ namespace MesonCE
             }
             try
             {
-                JPGQuality qVal = JPGQuality.Medium;
-                camera.SnapPicture(sFilename, qVal);
+                camera.SnapPicture(sFilename, JPGQuality.Medium);
             }
             catch (CameraException e2)
             {
